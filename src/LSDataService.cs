@@ -6,7 +6,7 @@ using System.Runtime.Serialization;
 
 namespace LSData
 {
-  public class LSDataProxy : ClientBase<ILSData>
+  public class LSDataProxy : ClientBase<ILSData>, ILSData
 	{
     public LSDataProxy(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : base(binding, remoteAddress)
 		{ }
@@ -16,6 +16,22 @@ namespace LSData
 	  /// </summary>
 	  public LSDataProxy(InstanceContext callbackInstance, System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : base(callbackInstance, binding, remoteAddress)
 	  { }
+	  public void SetShowLayoutHack(HackShowLayoutItem hsliIn)
+	  {
+	    Channel.SetShowLayoutHack(hsliIn);
+	  }
+	  public HackShowLayoutItem GetShowLayoutHack()
+	  {
+	    return Channel.GetShowLayoutHack();
+	  }
+	  public string TriggerLiteSwitch(string switchCodeIn, int overrideSecondsToSwitchForIn = 0)
+	  {
+	    return Channel.TriggerLiteSwitch(switchCodeIn, overrideSecondsToSwitchForIn);
+	  }
+	  public PlayerStatus GetPlayerStatus(int numMinutesBackForLogsIn = 10)
+	  {
+	    return Channel.GetPlayerStatus(numMinutesBackForLogsIn);
+	  }
   }
 
 	/// <summary>
