@@ -29,7 +29,8 @@ namespace LSDataExample
       service.GetPlayerStatusEvent += (sender, e) =>
       {
         var status = new PlayerStatus { CurrentPlayerState = "Playing" };
-        foreach (var log in logs.Where(l => l.LogTime >= DateTime.Now.AddMinutes(-e.MinutesOfLogsBack)))
+        var cutoff = DateTime.Now.AddMinutes(-e.MinutesOfLogsBack);
+        foreach (var log in logs.Where(l => l.LogTime >= cutoff))
           status.Add(log);
         return status;
       };
